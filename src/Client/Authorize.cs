@@ -91,13 +91,14 @@ namespace Sysadex.Naa.Sdk.Client
                     var buffer = Encoding.UTF8.GetBytes(responseString);
                     response.ContentLength64 = buffer.Length;
                     var responseOutput = response.OutputStream;
-                    // The write is not awaited. The listener stops once the write finishes, while
-                    // the checks below go on.
+                    // The write is not awaited. This sign-in's listener stops once the write finishes,
+                    // while the checks below go on; a later DoAuth has a listener of its own.
+                    var httpListener = _httpListener;
                     var task = responseOutput.WriteAsync(buffer, 0, buffer.Length)
                                             .ContinueWith(t =>
                                             {
                                                 responseOutput.Close();
-                                                _httpListener.Stop();
+                                                httpListener.Stop();
                                                 NaaSdkFileLogger.Info("Authorize : HTTP Response received, closing the Http Listener");
                                             });
                     // No response- Error
