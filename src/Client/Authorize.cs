@@ -37,7 +37,7 @@ namespace Sysadex.Naa.Sdk.Client
 
             // Stop the HTTP listening by Timer
             _isHttpListenerStoppedByTimer = false;
-            // The timer fires on a thread-pool thread. Stopping the listener from there makes the
+            // The timer fires on a thread-pool thread. Closing the listener from there makes the
             // pending GetContextAsync throw.
             System.Timers.Timer httpListeningTimer = new System.Timers.Timer();
             httpListeningTimer.Interval = TimeSpan.FromMinutes(5).TotalMilliseconds;
@@ -91,14 +91,14 @@ namespace Sysadex.Naa.Sdk.Client
                     var buffer = Encoding.UTF8.GetBytes(responseString);
                     response.ContentLength64 = buffer.Length;
                     var responseOutput = response.OutputStream;
-                    // The write is not awaited. This sign-in's listener stops once the write finishes,
+                    // The write is not awaited. This sign-in's listener closes once the write finishes,
                     // while the checks below go on; a later DoAuth has a listener of its own.
                     var httpListener = _httpListener;
                     var task = responseOutput.WriteAsync(buffer, 0, buffer.Length)
                                             .ContinueWith(t =>
                                             {
                                                 responseOutput.Close();
-                                                httpListener.Stop();
+                                                httpListener.Close();
                                                 NaaSdkFileLogger.Info("Authorize : HTTP Response received, closing the Http Listener");
                                             });
                     // No response- Error
@@ -148,7 +148,7 @@ namespace Sysadex.Naa.Sdk.Client
                     httpListeningTimer.Stop();
                     if (_httpListener != null && _httpListener.IsListening)
                     {
-                        _httpListener.Stop();
+                        _httpListener.Close();
                     }
                     NaaSdkFileLogger.Info("Authorize : HTTP Response NOT received, closing the Http Listener");
                     authtokenresponse.ErrorDetail = "Error Authenticating from Naa- HTTP Response NOT received";
@@ -162,9 +162,9 @@ namespace Sysadex.Naa.Sdk.Client
                 httpListeningTimer.Stop();
                 if (_httpListener != null && _httpListener.IsListening)
                 {
-                    _httpListener.Stop();
+                    _httpListener.Close();
                 }
-                // Stopping the listener through the timer or a cancel makes GetContextAsync throw,
+                // Closing the listener through the timer or a cancel makes GetContextAsync throw,
                 // so that path ends here.
                 if (_isHttpListenerStoppedByTimer)
                 {
@@ -196,10 +196,10 @@ namespace Sysadex.Naa.Sdk.Client
 
             if (_httpListener != null && _httpListener.IsListening)
             {
-                _httpListener.Stop();
                 // The flag lets DoAuth tell a timeout apart from a real failure when the wait
-                // throws.
+                // throws, so it is set before the listener is closed.
                 _isHttpListenerStoppedByTimer = true;
+                _httpListener.Close();
                 NaaSdkFileLogger.Info($"{EventSource} : Http Listener Stopped at- {DateTime.Now}");
             }
         }
@@ -212,10 +212,10 @@ namespace Sysadex.Naa.Sdk.Client
             NaaSdkFileLogger.Info($"Authorize : StopHttpListenerOnCancel() called");
             if (_httpListener != null && _httpListener.IsListening)
             {
-                _httpListener.Stop();
                 // A cancel sets the same flag as a timeout, so DoAuth reports it as "Stopped By
                 // Timer".
                 _isHttpListenerStoppedByTimer = true;
+                _httpListener.Close();
                 NaaSdkFileLogger.Info($"{EventSource} : Http Listener Stopped on Cancel at- {DateTime.Now}");
             }
         }

@@ -11,9 +11,11 @@ namespace Sysadex.Naa.Sdk.Util
         /// </summary>
         public static string randomDataBase64url(uint length)
         {
-            RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
             byte[] bytes = new byte[length];
-            rng.GetBytes(bytes);
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(bytes);
+            }
             return base64urlencodeNoPadding(bytes);
         }
 
