@@ -65,7 +65,7 @@ namespace Sysadex.Naa.Sdk.Client
                 // Only the scope is URL-escaped. The other values are added to the query string as
                 // they are.
                 var openauth = $"{request.AuthorizeUrl}?response_type=code&client_id={request.ClientID}&state={state}" +
-                    $"&code_challenge={code_challenge}&code_challenge_method={"S256"}" +
+                    $"&code_challenge={code_challenge}&code_challenge_method=S256" +
                     $"&redirect_uri={request.RedirectURI}&scope={Uri.EscapeDataString("openid profile email")}";
                 NaaSdkFileLogger.Info("Authorize : Auth request formed");
                 // The listener must be running before the browser opens, or a fast redirect could
